@@ -1,0 +1,36 @@
+using track.application;
+using track.application.Logic;
+
+// Stand-in for the product's licence component: it finds no licence and always refuses
+// (no module, no SMS quota, not a cloud demo). Nothing here can be set to pass it.
+namespace time.track.framework
+{
+    public class Licence
+    {
+        public int NumberSms => 0;
+        public int NumberSMSCloud => 0;
+        public bool ModuleExportation => false;
+        public bool CloudDemo => false;
+        public int CloudDemoMovsLimit => 0;
+
+        public Version GetLicenceInfo(string application) => null;
+
+        public Version GetLicenceInfoCloud(string clientId, ApplicationLogic logic, string application) => null;
+
+        /// <summary>There is no licence file to read, so nothing is ever updated.</summary>
+        public bool UpdateLicence(string folder) => false;
+
+        /// <summary>Records an SMS against the licence; with no licence there is nothing to record.</summary>
+        public void AddMessage(string application, string number, string message, string client)
+        {
+        }
+    }
+}
+
+namespace track.application.Logic
+{
+    /// <summary>The licence information; the stand-in never finds one.</summary>
+    public class Version
+    {
+    }
+}
