@@ -1,4 +1,3 @@
-using DevExpress.Web.Rendering;
 using DevExpress.Web;
 using System;
 using System.Collections.Generic;
@@ -13,24 +12,13 @@ using track.domain.Entities;
 using System.Web.Hosting;
 using track.application.Helpers;
 using track.domain.Helpers;
-using track.application.DTOs.Aggregates;
 using System.Security.Cryptography;
-using track.domain.DomainEnums;
 using Newtonsoft.Json;
-using track.infrastructure.export.Exports;
-using track.Infrastructure.Integration.Contracts;
 using track.domain.Repositories;
 using Resources = track.resources.Resources;
-using track.application.DTOs.Dtos;
-using track.application.GenericMethodsServices;
-using track.application.Jobs;
-using track.domain.Jobs;
 using track.domain.DomainViewModels;
 using track.application.Services;
-using track.infrastructure.auth;
 using static track.domain.Logic.TimeTrackLogic;
-using track.infrastructure.export.Dtos;
-using track.application.FilterServices;
 
 
 public partial class PanelAbsenceList : BasePageExtended
@@ -101,7 +89,7 @@ public partial class PanelAbsenceList : BasePageExtended
             PanelAbsenceDtoList = TimeTrackLogic.Logic.AbsenceRepository.GetAbsencesWithReasonListDto(
                     new List<Guid> { EmployeeTreatmentViewModelSelected.IdEmployee },
                     EmployeeTreatmentViewModelSelected.WorkResume.Date,
-                    SharedUtils.GetEndDay(EmployeeTreatmentViewModelSelected.WorkResume.Date));
+                    AppConstants.GetEndDay(EmployeeTreatmentViewModelSelected.WorkResume.Date));
 
             MergeEmployee(PanelAbsenceDtoList);
 

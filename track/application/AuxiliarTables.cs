@@ -10,6 +10,7 @@ namespace track.application
         private readonly CrudService crud;
         private List<DepartmentDto> departments;
         private List<EmployeeDto> employees;
+        private List<ReasonDto> reasons;
 
         public AuxiliarTables(CrudService crud)
         {
@@ -18,5 +19,6 @@ namespace track.application
 
         public List<DepartmentDto> Departments => departments ?? (departments = crud.GetAll<DepartmentDto>());
         public List<EmployeeDto> Employees => employees ?? (employees = crud.GetAll<EmployeeDto>());
+        public List<ReasonDto> Reasons => reasons ?? (reasons = crud.GetAll<ReasonDto>());
     }
 }

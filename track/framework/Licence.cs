@@ -3,7 +3,10 @@ using track.application.Logic;
 
 // Stand-in for the product's licence component: it finds no licence and always refuses
 // (no module, no SMS quota, not a cloud demo). Nothing here can be set to pass it.
-namespace time.track.framework
+// The service knows it as time.track.framework.Licence (003_timetrack/src/Licence.cs); it is not
+// declared under that name here, because a time.track namespace in this library would hide the
+// track.* namespaces from code inside time.track_portal.*.
+namespace track.framework
 {
     public class Licence
     {

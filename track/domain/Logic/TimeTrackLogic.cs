@@ -1,5 +1,5 @@
 using DataLayer;
-using time.track.framework;
+using track.framework;
 using track.application;
 
 namespace track.domain.Logic

@@ -9,7 +9,6 @@ using System.Web.UI.WebControls;
 using System.Xml;
 using track.application.Helpers;
 using track.application.Logic;
-using track.application.Models;
 using track.domain;
 using track.domain.Entities;
 using track.domain.Filters;
@@ -505,7 +504,7 @@ namespace time.track_portal.ImportExport
                 string emplId = TimeTrackLogic.DbMethods.GetEmployeeFromNumber(key, false, false).Rows[0]["idEmployees"].ToString();
                 DataTable employeeScedules = (DataTable)employees[key];
                 int monthScedule = 0, yearScedule = 0;
-                // Days with no imported plan keep the placeholder value 1 from
+                // Days with no imported plan keep the placeholder Guid.Empty from
                 // BuildMonthHashTable.
                 Hashtable monthDays = BuildMonthHashTable();
 
@@ -569,8 +568,8 @@ namespace time.track_portal.ImportExport
                     MonthScheduleDto monthSchedules = TimeTrackLogic.Logic.CrudService.Get<MonthScheduleDto>(Guid.Parse(idMonthSchedules));
                     if (monthSchedules != null)
                     {
-                        // Every day goes through Guid.Parse, so the placeholder 1 in a day with no
-                        // plan makes the parse throw.
+                        // Every day goes through Guid.Parse; a day with no plan holds the placeholder
+                        // Guid.Empty.
                         monthSchedules.Day1 = Guid.Parse(monthDays[1].ToString());
                         monthSchedules.Day2 = Guid.Parse(monthDays[2].ToString());
                         monthSchedules.Day3 = Guid.Parse(monthDays[3].ToString());
@@ -652,7 +651,7 @@ namespace time.track_portal.ImportExport
             // real length.
             for (int i = 1; i < 32; i++)
             {
-                _monthDayHash.Add(i, 1);
+                _monthDayHash.Add(i, Guid.Empty);
             }
             return _monthDayHash;
         }
