@@ -1,3 +1,4 @@
+using System.Linq;
 using track.application.Logic;
 using track.application.Services;
 using track.domain.Entities;
@@ -37,9 +38,7 @@ namespace track.application
         /// <summary>Reads the parameters row again; a database without one keeps the defaults.</summary>
         public void LoadParameters(string clientId)
         {
-            Parameters.ParametersDto = CrudService.GetAll<ParametersDto>().Count > 0
-                ? CrudService.GetAll<ParametersDto>()[0]
-                : new ParametersDto();
+            Parameters.ParametersDto = CrudService.GetAll<ParametersDto>().FirstOrDefault() ?? new ParametersDto();
         }
     }
 
