@@ -97,8 +97,8 @@ public class TsrImportTests
     {
         PortalHost.Run(() =>
         {
-            // On the default profile since March, so February goes to the profile the import gives.
-            var page = Open(AppIdentifiers.idProfile, new DateTime(2026, 3, 1));
+            // The default profile's record covers the imported February: the month goes to the profile the import gives.
+            var page = Open(AppIdentifiers.idProfile, new DateTime(2020, 1, 1));
             PreviewPlans(page, "tsr_plans.xml");
             Click(page, "ButtonImport_Click");
             var crud = page.TimeTrackLogic.Logic.CrudService;
@@ -112,9 +112,11 @@ public class TsrImportTests
             RemoveFirstRow(page, "ASPxGridView2", "ASPxButton3_Click");
             Click(page, "ASPxButton2_Click");
             Assert.Equal(Resx.DataAddedSuccessfully, page.AlertMessage);
+            Click(page, "ASPxButton2_Click");
 
             Guid profile = crud.Get<EmployeeDto>(Employee).IdProfile.Value;
-            Assert.Equal("101", crud.Get<ProfileDto>(profile).Name);
+            Assert.Equal(profile, crud.GetByColumn<ProfileDto>("101", "Name").Single().IdProfile);
+            Assert.Empty(crud.GetByColumn<ProfileMonthScheduleDto>(AppIdentifiers.idProfile, "IdProfile"));
             ProfileMonthScheduleDto link = crud.GetByColumn<ProfileMonthScheduleDto>(profile, "IdProfile").Single();
             Assert.Equal(new[] { 2026, 2 }, new[] { link.Year, link.Month });
             MonthScheduleDto month = crud.Get<MonthScheduleDto>(link.IdMonthSchedules);

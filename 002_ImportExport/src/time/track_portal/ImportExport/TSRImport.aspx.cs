@@ -424,9 +424,10 @@ namespace time.track_portal.ImportExport
             //Check that every employee exists and give a profile to those without one
             for (int i = 0; i < dtExcel6.Rows.Count; i++)
             {
-                // emplProfile starts at AppIdentifiers.idProfile; it keeps that value only when
-                // the employee is not found, and "-1" marks a found employee with no profile valid
-                // today.
+                // emplProfile starts at AppIdentifiers.idProfile; it keeps that value when the
+                // employee is not found or is only on the Default profile (the employee's own valid
+                // record is taken over the Default one), and "-1" marks a found employee with no
+                // profile valid today.
                 string emplId = "0", emplProfile = AppIdentifiers.idProfile.ToString();
                 int emplNr = Convert.ToInt32(dtExcel6.Rows[i]["employee"]);
                 if (!employees.Contains(emplNr))
@@ -442,7 +443,7 @@ namespace time.track_portal.ImportExport
                             CrudFilter.Equal("IdEmployee", Guid.Parse(emplId)),
                             CrudFilter.LessThanOrEqual("DataInit", DateTime.Now),
                             CrudFilter.GreaterThanOrEqual("DataEnd", DateTime.Now)
-                        }).FirstOrDefault();
+                        }).OrderBy(p => p.IdProfile == AppIdentifiers.idProfile).FirstOrDefault();
                         emplProfile = eProfile != null ? eProfile.IdProfile.ToString() : "-1";
                     }
                     // One unknown employee stops the whole import before any month schedule is
@@ -543,12 +544,12 @@ namespace time.track_portal.ImportExport
                     }
                 }
 
-                //get Profile for selected employee
+                //get Profile for selected employee, its own record over the Default one
                 EmployeeProfileDto ePFrom = TimeTrackLogic.Logic.CrudService.GetByFilters<EmployeeProfileDto>(new[] {
                     CrudFilter.Equal("IdEmployee", Guid.Parse(emplId)),
                     CrudFilter.LessThanOrEqual("DataInit", new DateTime(yearScedule, monthScedule, 1)),
                     CrudFilter.GreaterThanOrEqual("DataEnd", new DateTime(yearScedule, monthScedule, 1))
-                }).FirstOrDefault();
+                }).OrderBy(p => p.IdProfile == AppIdentifiers.idProfile).FirstOrDefault();
                 // "-1" marks no profile valid on the first day of the month; Guid.Parse below
                 // throws on it.
                 var emplPid = ePFrom != null ? ePFrom.IdProfile.ToString() : "-1";
