@@ -77,6 +77,13 @@ public partial class BasePageExtended : System.Web.UI.Page
         return false;
     }
 
+    /// <summary>A request that ValidateUserAccess refused ends after the page's Load: no other handler of the page runs.</summary>
+    protected override void OnLoad(EventArgs e)
+    {
+        base.OnLoad(e);
+        if (Response.StatusCode == 403) Response.End();
+    }
+
     public void AddViewPageAudit(string page, string detail)
     {
         string text = (page + " " + detail).Trim();

@@ -75,6 +75,7 @@ public static class PortalHost
         var output = new StringWriter();
         var context = new HttpContext(new Worker(path, query, form, output));
         SessionStateUtility.AddHttpSessionStateToContext(context, session);
+        Invoke(context, "BeginTimeoutPossible"); // as the host's pipeline does around a page, so that Response.End ends it
         HttpContext.Current = context;
         var page = (BasePageExtended)BuildManager.CreateInstanceFromVirtualPath("~/" + path, typeof(Page));
         if (handler != null)

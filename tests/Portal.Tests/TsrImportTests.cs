@@ -93,6 +93,19 @@ public class TsrImportTests
     }
 
     [Fact]
+    public void ARefusedImportPostbackWritesNothing()
+    {
+        PortalHost.Run(() =>
+        {
+            // Plans previewed in the session, then the import button posted to the page that the licence refuses.
+            PreviewPlans(Open(AppIdentifiers.idProfile, DateTime.Today), "tsr_plans.xml");
+            var page = PortalHost.Request("time/track_portal/ImportExport/TSRImport.aspx", form: "__EVENTTARGET=&ctl00$MainContent$ASPxButton1=Import");
+            Assert.Equal(403, page.Response.StatusCode);
+            Assert.Empty(page.TimeTrackLogic.Logic.CrudService.GetByColumn<ScheduleDto>("M", "Name"));
+        });
+    }
+
+    [Fact]
     public void WorkPlansGiveAnEmployeeOnTheDefaultProfileTheirOwn()
     {
         PortalHost.Run(() =>

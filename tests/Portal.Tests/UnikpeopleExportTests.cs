@@ -60,12 +60,14 @@ public class UnikpeopleExportTests : IClassFixture<UnikpeopleStubs>
         catch (Exception) { return null; }
     }
 
-    /// <summary>Requests the page with the tree's choice posted, then runs InitData and sets the dates, as a first load would.</summary>
+    /// <summary>Requests the page with the tree's choice posted, then builds the tree, runs InitData and sets the dates, as a first load would.</summary>
     private static UnikpeopleExport Open(string chosen, string start = "2026-03-01", string end = "2026-03-31")
     {
         PortalHost.SignIn("unikpeople");
         var page = (UnikpeopleExport)PortalHost.Request(PagePath, form: chosen == null ? "" : "ctl00$MainContent$SelectionTree$TreeDeps=" + chosen);
         Assert.Equal(403, page.Response.StatusCode);
+        var tree = PortalHost.Get<SelectionTree>(page, "SelectionTree");
+        PortalHost.Invoke(tree, "Page_Load", tree, EventArgs.Empty);
         typeof(UnikpeopleExport).GetMethod("InitData", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, null);
         PortalHost.Get<ASPxDateEdit>(page, "ASPxDateEditStartDate").Date = DateTime.Parse(start);
         PortalHost.Get<ASPxDateEdit>(page, "ASPxDateEditEndDate").Date = DateTime.Parse(end);

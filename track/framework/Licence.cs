@@ -2,7 +2,7 @@ using track.application;
 using track.application.Logic;
 
 // Stand-in for the product's licence component: it finds no licence and always refuses
-// (no module, no SMS quota, not a cloud demo). Nothing here can be set to pass it.
+// (no module, no SMS quota, a cloud demo with a movement limit of 0). Nothing here can be set to pass it.
 // The service knows it as time.track.framework.Licence (003_timetrack/src/Licence.cs); it is not
 // declared under that name here, because a time.track namespace in this library would hide the
 // track.* namespaces from code inside time.track_portal.*.
@@ -13,7 +13,7 @@ namespace track.framework
         public int NumberSms => 0;
         public int NumberSMSCloud => 0;
         public bool ModuleExportation => false;
-        public bool CloudDemo => false;
+        public bool CloudDemo => true;
         public int CloudDemoMovsLimit => 0;
 
         public Version GetLicenceInfo(string application) => null;
