@@ -23,26 +23,18 @@ using track.domain.Logic;
 /// <summary>The base of the portal's pages: the signed-in user's logic, the state kept in the session, alerts and shared helpers.</summary>
 public partial class BasePageExtended : System.Web.UI.Page
 {
-    // The request's context, for session values read from a thread-pool thread; with no context at all, a dictionary.
+    // The request's context, for session values read from a thread-pool thread.
     private readonly HttpContext context = HttpContext.Current;
-    private readonly Dictionary<string, object> sessionFallback = new Dictionary<string, object>();
     private bool sendingFile;
 
     /// <summary>A setting: the AppDomain's data of that name (the test harness sets it), else Web.config's appSettings.</summary>
     public static string Setting(string name) => AppDomain.CurrentDomain.GetData(name) as string ?? ConfigurationManager.AppSettings[name];
 
-    private HttpSessionState SessionStore => (HttpContext.Current ?? context)?.Session;
+    private HttpSessionState SessionStore => (HttpContext.Current ?? context).Session;
 
-    public T GetSessionValue<T>(string key)
-    {
-        object value = SessionStore != null ? SessionStore[key] : sessionFallback.TryGetValue(key, out object v) ? v : null;
-        return value is T t ? t : default;
-    }
+    public T GetSessionValue<T>(string key) => SessionStore[key] is T t ? t : default;
 
-    public void SetSessionValue(string key, object value)
-    {
-        if (SessionStore != null) SessionStore[key] = value; else sessionFallback[key] = value;
-    }
+    public void SetSessionValue(string key, object value) => SessionStore[key] = value;
 
     public TimeTrackLogic TimeTrackLogic => GetSessionValue<TimeTrackLogic>("TimeTrackLogic") ?? SignIn();
     public EmployeeDetails EmployeeDetails => TimeTrackLogic?.Logic.EmployeeDetails;
@@ -61,7 +53,6 @@ public partial class BasePageExtended : System.Web.UI.Page
         details.Employee = crud.Get<EmployeeDto>(user.IdEmployee ?? Guid.Empty);
         details.Role = crud.Get<RoleDto>(user.IdRole ?? Guid.Empty) ?? new RoleDto();
         details.EmployeeList = crud.GetAll<EmployeeAggregateDto>();
-        details.EmployeeList.ForEach(e => e.DepartmentName = logic.Logic.AuxiliarTables.Departments.FirstOrDefault(d => d.IdDepartment == e.IdDepartment)?.Name);
         SetSessionValue("TimeTrackLogic", logic);
         return logic;
     }

@@ -10,23 +10,11 @@ namespace DevExpress.Web
     /// <summary>Client-side handlers given in markup (function(s,e){...}).</summary>
     public class ClientSideEvents
     {
-        public string Click { get; set; }
         public string CustomButtonClick { get; set; }
         public string EndCallback { get; set; }
     }
 
-    public class ASPxButton : Button
-    {
-        public bool AutoPostBack { get; set; } = true;
-
-        [PersistenceMode(PersistenceMode.InnerProperty)]
-        public ClientSideEvents ClientSideEvents { get; } = new ClientSideEvents();
-
-        // The click handler may clear e.processOnServer to stop the postback, which starts as AutoPostBack.
-        public override string OnClientClick =>
-            "var e={processOnServer:" + (AutoPostBack ? "true" : "false") + "};" +
-            (ClientSideEvents.Click != null ? "(" + ClientSideEvents.Click + ")(this,e);" : "") + "if(!e.processOnServer)return false;";
-    }
+    public class ASPxButton : Button { }
 
     public class ASPxLabel : Label { }
 

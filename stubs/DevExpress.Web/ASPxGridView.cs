@@ -22,7 +22,6 @@ namespace DevExpress.Web
         public string KeyFieldName { get; set; }
         public object DataSource { get; set; }
         public bool AutoGenerateColumns { get; set; } = true;
-        public string ClientInstanceName { get; set; }
         public Dictionary<string, object> JSProperties { get; } = new Dictionary<string, object>();
 
         [PersistenceMode(PersistenceMode.InnerProperty)]
@@ -43,7 +42,7 @@ namespace DevExpress.Web
             set => ViewState["EditingRowIndex"] = value;
         }
 
-        private string ClientObject => "window['" + (ClientInstanceName ?? ClientID) + "']";
+        private string ClientObject => "window['" + ClientID + "']";
 
         public event EventHandler<ASPxGridViewTableRowEventArgs> HtmlRowPrepared;
         public event EventHandler<ASPxDataDeletingEventArgs> RowDeleting;
@@ -115,10 +114,7 @@ namespace DevExpress.Web
             if (KeyFieldName != null)
                 e.Keys[KeyFieldName] = Value(rows[visibleIndex], KeyFieldName);
             foreach (var column in EditColumns())
-            {
-                e.OldValues[column.FieldName] = Value(rows[visibleIndex], column.FieldName);
                 e.NewValues[column.FieldName] = Page.Request.Form[UniqueID + "$edit$" + column.FieldName];
-            }
             RowUpdating?.Invoke(this, e);
             if (!e.Cancel)
                 CancelEdit();
@@ -177,8 +173,7 @@ namespace DevExpress.Web
             for (int i = 0; i < rows.Count; i++)
             {
                 bool editing = i == EditingRowIndex;
-                HtmlRowPrepared?.Invoke(this, new ASPxGridViewTableRowEventArgs(editing ? GridViewRowType.InlineEdit : GridViewRowType.Data, i,
-                    KeyFieldName == null ? null : Value(rows[i], KeyFieldName), rows[i]));
+                HtmlRowPrepared?.Invoke(this, new ASPxGridViewTableRowEventArgs(editing ? GridViewRowType.InlineEdit : GridViewRowType.Data, i, rows[i]));
                 writer.Write("<tr onclick=\"if(event.target.tagName=='TD')" + ClientObject + ".SetFocusedRowIndex(" + i + ")\"" +
                     (i == FocusedRowIndex ? " style=\"background:#dde6f5\"" : "") + ">");
                 for (int j = 0; j < Columns.Count; j++)

@@ -1,5 +1,5 @@
-// Stand-in for DevExpress's ASPxListBox (DevExpress is not served by any registry): a list of checkboxes (radio
-// buttons in Single mode) whose checked items are read back on postback.
+// Stand-in for DevExpress's ASPxListBox (DevExpress is not served by any registry): a list of checkboxes whose checked
+// items are read back on postback.
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
@@ -9,8 +9,6 @@ using System.Web.UI.WebControls;
 
 namespace DevExpress.Web
 {
-    public enum ListEditSelectionMode { Single, Multiple, CheckColumn }
-
     public class ListEditItem
     {
         public string Text { get; set; }
@@ -23,7 +21,6 @@ namespace DevExpress.Web
         public object DataSource { get; set; }
         public string TextField { get; set; }
         public string ValueField { get; set; }
-        public ListEditSelectionMode SelectionMode { get; set; }
         public List<ListEditItem> Items { get; } = new List<ListEditItem>();
 
         public override void DataBind()
@@ -63,10 +60,9 @@ namespace DevExpress.Web
 
         protected override void Render(HtmlTextWriter writer)
         {
-            string type = SelectionMode == ListEditSelectionMode.Single ? "radio" : "checkbox";
             writer.Write("<div id=\"" + ClientID + "\">");
             for (int i = 0; i < Items.Count; i++)
-                writer.Write("<label><input type=\"" + type + "\" name=\"" + UniqueID + "\" value=\"" + i + "\"" + (Items[i].Selected ? " checked" : "") + " />" +
+                writer.Write("<label><input type=\"checkbox\" name=\"" + UniqueID + "\" value=\"" + i + "\"" + (Items[i].Selected ? " checked" : "") + " />" +
                     HttpUtility.HtmlEncode(Items[i].Text) + "</label><br />");
             writer.Write("</div>");
         }

@@ -5,23 +5,21 @@ using System.ComponentModel;
 
 namespace DevExpress.Web
 {
-    public enum GridViewRowType { Header, Data, InlineEdit }
+    public enum GridViewRowType { Data, InlineEdit }
 
     public class ASPxGridViewTableRowEventArgs : EventArgs
     {
         private readonly object row;
 
-        internal ASPxGridViewTableRowEventArgs(GridViewRowType rowType, int visibleIndex, object keyValue, object row)
+        internal ASPxGridViewTableRowEventArgs(GridViewRowType rowType, int visibleIndex, object row)
         {
             RowType = rowType;
             VisibleIndex = visibleIndex;
-            KeyValue = keyValue;
             this.row = row;
         }
 
         public GridViewRowType RowType { get; }
         public int VisibleIndex { get; }
-        public object KeyValue { get; }
         public object GetValue(string fieldName) => ASPxGridView.Value(row, fieldName);
     }
 
@@ -49,7 +47,6 @@ namespace DevExpress.Web.Data
     public class ASPxDataUpdatingEventArgs : CancelEventArgs
     {
         public OrderedDictionary Keys { get; } = new OrderedDictionary();
-        public OrderedDictionary OldValues { get; } = new OrderedDictionary();
         public OrderedDictionary NewValues { get; } = new OrderedDictionary();
     }
 }

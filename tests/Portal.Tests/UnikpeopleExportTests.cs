@@ -96,7 +96,6 @@ public class UnikpeopleExportTests : IClassFixture<UnikpeopleStubs>
             Click(page, "ButtonConsult_Click");
             Assert.Equal(new[] { "absences", "vacations", "extra_hours" }, page.ExportRows.Select(r => r.EntityType));
             Assert.Equal(new[] { "Ana", "Rui", "Ana" }, page.ExportRows.Select(r => r.EmployeeName));
-            Assert.Equal("Unik", page.ExportRows[0].DepartmentName);
             Assert.Equal("2", page.ExportRows[0].AbsenceMealAllowance);
             Assert.Same(page.ExportRows, PortalHost.Get<ASPxGridView>(page, "ASPxGridView1").DataSource);
         });

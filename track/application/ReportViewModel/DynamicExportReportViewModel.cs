@@ -10,7 +10,6 @@ namespace track.application.ReportViewModel
         public int Number { get; set; }
         public string EmployeeNumber { get; set; }
         public string EmployeeName { get; set; }
-        public string DepartmentName { get; set; }
         public DateTime Date { get; set; }
         public DateTime StartDate { get; set; }
         public DateTime EndDate { get; set; }

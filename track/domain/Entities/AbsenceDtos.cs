@@ -42,7 +42,7 @@ namespace track.domain.Entities
         public double NumberDays { get; set; }
     }
 
-    /// <summary>An employee's day: time worked, hours of absence and the mark of a system absence.</summary>
+    /// <summary>An employee's day.</summary>
     [Table("workResumes")]
     public class WorkResumeDto
     {
@@ -50,8 +50,5 @@ namespace track.domain.Entities
         public Guid IdWorkResumes { get; set; }
         public Guid IdEmployees { get; set; }
         public DateTime Date { get; set; }
-        public double WorkedHours { get; set; }
-        public double AbsenceHours { get; set; }
-        public bool SystemAbsence { get; set; }
     }
 }

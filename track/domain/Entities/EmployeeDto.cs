@@ -18,8 +18,6 @@ namespace track.domain.Entities
         public DateTime ExitDateDecrypt { get; set; }
         public string CompanyNumber { get; set; }
         public string CompanyName { get; set; }
-        public string CompanyEmail { get; set; }
-        public string PersonalEmail { get; set; }
         public bool Enable { get; set; } = true;
     }
 }

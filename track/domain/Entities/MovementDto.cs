@@ -15,10 +15,7 @@ namespace track.domain.Entities
         public DateTime Date { get; set; }
         public string Device { get; set; }
         public string WorkCode { get; set; }
-        public string Latitude { get; set; }
-        public string Longitude { get; set; }
         public bool? IsEntry { get; set; }
-        public bool ManualyClassified { get; set; }
         public bool Trated { get; set; }
         public int AprovmentLevel { get; set; }
         public bool Approved { get; set; }

@@ -2,9 +2,8 @@ using track.domain.Entities;
 
 namespace track.application.Dtos.Aggregates
 {
-    /// <summary>An employee with the names of what it links to.</summary>
+    /// <summary>An employee, as the signed-in user's list of employees holds it.</summary>
     public class EmployeeAggregateDto : EmployeeDto
     {
-        public string DepartmentName { get; set; }
     }
 }

@@ -18,7 +18,7 @@
                 <tr><td><dx:ASPxLabel ID="ASPxLabelTypes" runat="server" /></td><td>
                     <dx:ASPxDropDownEdit ID="ASPxDropDownEditTypes" runat="server" ReadOnly="true">
                         <DropDownWindowTemplate>
-                            <dx:ASPxListBox ID="listBoxTypes" runat="server" SelectionMode="CheckColumn" TextField="Name" ValueField="Id" />
+                            <dx:ASPxListBox ID="listBoxTypes" runat="server" TextField="Name" ValueField="Id" />
                         </DropDownWindowTemplate>
                     </dx:ASPxDropDownEdit>
                 </td></tr>
