@@ -94,23 +94,18 @@ public partial class BasePageExtended : System.Web.UI.Page
     {
     }
 
-    /// <summary>The last alert of the request, shown by a script once the page loads.</summary>
-    public string AlertMessage { get; private set; }
-    public string AlertType { get; private set; }
+    /// <summary>The request's alerts, each "type: text", shown together by a script once the page loads.</summary>
+    public List<string> Alerts { get; } = new List<string>();
 
-    public void ShowAlertBox(string text, string type)
-    {
-        AlertMessage = text;
-        AlertType = type;
-    }
+    public void ShowAlertBox(string text, string type) => Alerts.Add(type + ": " + text);
 
     public void ShowAlertBox(string text, string type, string title) => ShowAlertBox(text, type);
 
     protected override void OnPreRender(EventArgs e)
     {
         base.OnPreRender(e);
-        if (AlertMessage != null)
-            ClientScript.RegisterStartupScript(typeof(BasePageExtended), "alertBox", "alert(" + HttpUtility.JavaScriptStringEncode(AlertType + ": " + AlertMessage, true) + ");", true);
+        if (Alerts.Count > 0)
+            ClientScript.RegisterStartupScript(typeof(BasePageExtended), "alertBox", "alert(" + HttpUtility.JavaScriptStringEncode(string.Join("\n", Alerts), true) + ");", true);
     }
 
     protected override void Render(HtmlTextWriter writer)
@@ -157,15 +152,20 @@ public partial class BasePageExtended : System.Web.UI.Page
     }
 
     // The employees' treatment page that chooses the employee and the day is not part of this code:
-    // a query string ?number=<employee number>&date=yyyy-MM-dd selects them and that day's work resume.
+    // a query string ?number=<employee number>&date=yyyy-MM-dd selects them and that day's work resume;
+    // an unknown number or a date in another form selects nothing.
     protected override void OnPreLoad(EventArgs e)
     {
         base.OnPreLoad(e);
         string number = Request.QueryString["number"];
         if (number == null || TimeTrackLogic == null) return;
-        DateTime date = DateTime.ParseExact(Request.QueryString["date"], "yyyy-MM-dd", CultureInfo.InvariantCulture);
+        EmployeeTreatmentViewModelSelected = null;
+        if (!int.TryParse(number, out int employeeNumber)
+            || !DateTime.TryParseExact(Request.QueryString["date"], "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date)) return;
         var crud = TimeTrackLogic.Logic.CrudService;
-        Guid idEmployee = crud.GetByColumn<EmployeeDto>(int.Parse(number), "Number").First().IdEmployees;
+        EmployeeDto employee = crud.GetByColumn<EmployeeDto>(employeeNumber, "Number").FirstOrDefault();
+        if (employee == null) return;
+        Guid idEmployee = employee.IdEmployees;
         WorkResumeDto workResume = crud.GetByFilters<WorkResumeDto>(new[] { CrudFilter.Equal("IdEmployees", idEmployee), CrudFilter.Equal("Date", date) }).FirstOrDefault()
             ?? new WorkResumeDto { IdEmployees = idEmployee, Date = date };
         EmployeeTreatmentViewModelSelected = new EmployeeTreatmentViewModel { IdEmployee = idEmployee, Date = date, WorkResume = workResume };

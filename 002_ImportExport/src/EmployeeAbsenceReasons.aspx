@@ -32,7 +32,7 @@
                     <dx:GridViewDataColumn Name="Download" Caption="Justifications">
                         <DataItemTemplate>
                             <asp:ImageButton ID="ImageButtonDownload" runat="server" AlternateText="Download"
-                                CommandArgument='<%# Eval("IdAbsences") %>' OnCommand="ImageButtonDownload_Command" />
+                                ImageUrl="~/download.png" CommandArgument='<%# Eval("IdAbsences") %>' OnCommand="ImageButtonDownload_Command" />
                         </DataItemTemplate>
                     </dx:GridViewDataColumn>
                 </Columns>
@@ -42,9 +42,18 @@
     <div id="absencePanel" style="display: none; border: 1px solid #888; padding: 8px; margin-top: 8px">
         <b><%: PanelAbsenceAbsenceSelected?.Absence.IsNew == true ? "New absence" : "Absence" %></b>
         <a href="javascript:void(0)" onclick="this.parentNode.style.display='none'">Close</a><br />
+        <% if (PanelAbsenceAbsenceSelected?.Absence.IsNew == true) { %>
+        Reason: <asp:DropDownList ID="DropDownListReason" runat="server" DataTextField="Name" DataValueField="IdReasons" /><br />
+        Start: <dx:ASPxTextBox ID="TextBoxStart" runat="server" TextMode="Time" />
+        End: <dx:ASPxTextBox ID="TextBoxEnd" runat="server" TextMode="Time" /><br />
+        Hours: <dx:ASPxTextBox ID="TextBoxHours" runat="server" /><br />
+        Comments: <dx:ASPxTextBox ID="TextBoxComments" runat="server" /><br />
+        <dx:ASPxButton ID="ButtonSaveAbsence" runat="server" Text="Save" OnClick="ButtonSaveAbsence_Click" />
+        <% } else { %>
         Reason: <%: PanelAbsenceAbsenceSelected?.Reason.Name %><br />
         Start: <%: PanelAbsenceAbsenceSelected?.Absence.StartDate %><br />
         Hours: <%: PanelAbsenceAbsenceSelected?.Absence.Hours %><br />
         Comments: <%: PanelAbsenceAbsenceSelected?.Absence.Comments %>
+        <% } %>
     </div>
 </asp:Content>

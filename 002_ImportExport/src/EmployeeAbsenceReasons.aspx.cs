@@ -1,6 +1,7 @@
 using DevExpress.Web;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Web;
 using System.Web.UI;
@@ -108,10 +109,52 @@ public partial class PanelAbsenceList : BasePageExtended
             Reason = new ReasonDto(),
         };
 
+        // The reasons to choose from, after an empty one, so that none is chosen at first.
+        DropDownListReason.DataSource = new[] { new ReasonDto() }.Concat(AuxiliarTables.Reasons);
+        DropDownListReason.DataBind();
+
         // The panel is opened on the client after the postback completes.
         ScriptManager.RegisterStartupScript(this, this.GetType(), "showPanel", "showPanel();", true);
     }
 
+
+    protected void ButtonSaveAbsence_Click(object sender, EventArgs e)
+    {
+        // The panel's new absence, on the selected day; one without a reason is refused.
+        var reason = AuxiliarTables.Reasons.FirstOrDefault(x => x.IdReasons.ToString() == DropDownListReason.SelectedValue);
+        if (reason == null || EmployeeTreatmentViewModelSelected is null)
+        {
+            ShowAlertBox(Resources.Localization.Resx.YouMustFillAllFieldsWithValidValues, "Warning");
+            ScriptManager.RegisterStartupScript(this, this.GetType(), "showPanel", "showPanel();", true);
+            return;
+        }
+
+        DateTime day = EmployeeTreatmentViewModelSelected.WorkResume.Date.Date;
+        TimeSpan.TryParse(TextBoxStart.Text, out TimeSpan start);
+        TimeSpan.TryParse(TextBoxEnd.Text, out TimeSpan end);
+        double.TryParse(TextBoxHours.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out double hours);
+        var absence = new AbsenceDto
+        {
+            IdEmployees = EmployeeTreatmentViewModelSelected.IdEmployee,
+            Reason = reason.IdReasons,
+            StartDate = day + start,
+            EndDate = day + end,
+            Hours = hours,
+            Comments = TextBoxComments.Text,
+        };
+
+        if (TimeTrackLogic.Logic.CrudService.Add(absence))
+        {
+            TimeTrackLogic.Logic.Core.RecalcEmployeeContingentValues(absence.IdEmployees, day, absence.Reason);
+
+            if (TimeTrackLogic.Logic.Parameters.ParametersDto.AutomaticRecalcData)
+            {
+                TimeTrackLogic.Logic.Core.RecalcData(absence.IdEmployees, day);
+            }
+        }
+
+        LoadInitData();
+    }
 
     protected void ASPxButtonRefresh_Click(object sender, EventArgs e)
     {

@@ -15,4 +15,14 @@ public partial class PanelAbsenceList
     protected global::DevExpress.Web.ASPxButton ButtonNew;
 
     protected global::DevExpress.Web.ASPxButton ASPxButtonJustify;
+
+    protected global::System.Web.UI.WebControls.DropDownList DropDownListReason;
+
+    protected global::DevExpress.Web.ASPxTextBox TextBoxStart;
+
+    protected global::DevExpress.Web.ASPxTextBox TextBoxEnd;
+
+    protected global::DevExpress.Web.ASPxTextBox TextBoxHours;
+
+    protected global::DevExpress.Web.ASPxTextBox TextBoxComments;
 }

@@ -52,6 +52,13 @@ public class AbsencesPanelTests
 
             PortalHost.Db.Execute("DELETE FROM absences WHERE hours = 2");
             Assert.Equal(2, Post("", "ASPxButtonRefresh_Click").PanelAbsenceDtoList.Count);
+
+            // An unknown employee or a date in another form opens the page with an empty list.
+            foreach (string query in new[] { "number=999&date=2026-03-10", "number=4711&date=10-03-2026" })
+            {
+                Assert.Equal(200, PortalHost.Request(PagePath, query).Response.StatusCode);
+                Assert.DoesNotContain("<td>Ana Silva</td>", PortalHost.Html);
+            }
         });
     }
 
@@ -68,6 +75,24 @@ public class AbsencesPanelTests
             var page = Post(Event("custom:processOnServerSeeButton:1"));
             Assert.Equal("true", PortalHost.Get<ASPxGridView>(page, "ASPxGridView1").JSProperties["cpShowPanel"]);
         });
+    }
+
+    [Fact]
+    public void New_SavesAnAbsenceWithAReason()
+    {
+        Seed();
+        PortalHost.Run(() =>
+        {
+            const string Panel = "ctl00$MainContent$";
+            Open();
+            Post("", "ButtonNew_Click");
+            string form = Panel + "TextBoxStart=10:00&" + Panel + "TextBoxEnd=12:30&" + Panel + "TextBoxHours=2.5&" + Panel + "TextBoxComments=dentist&" + Panel + "ButtonSaveAbsence=Save&" + Panel + "DropDownListReason=";
+            // The empty first reason, then Family.
+            Assert.Equal("Warning: You must fill all fields with valid values.", Post(form + Guid.Empty).Alerts.Single());
+            Assert.Equal(4, Post(form + Family).PanelAbsenceDtoList.Count);
+        });
+        Assert.Equal(4L, Value("SELECT count(*) FROM absences"));
+        Assert.Equal("2026-03-10 10:00 12:30 2.5 dentist", Value("SELECT to_char(startDate, 'YYYY-MM-DD HH24:MI ') || to_char(endDate, 'HH24:MI ') || hours || ' ' || comments FROM absences WHERE reason = '" + Family + "' AND hours <> 2"));
     }
 
     [Theory]
@@ -110,6 +135,7 @@ public class AbsencesPanelTests
 
     [Theory]
     [InlineData(Grid + "$sel=1", 8, 3, 24, "Success: Absence successfully converted.")]
+    [InlineData(Grid + "$sel=1&" + Grid + "$sel=2", 8, 3, 24, "Success: Absence successfully converted.\nWarning: You can only convert full-day absences.")]
     [InlineData(Grid + "$sel=1", 8, 3, 25, "Warning: You cannot select more days than the days you have available.")]
     [InlineData(Grid + "$sel=1", 4, 0, 0, "Warning: You can only convert full-day absences.")]
     [InlineData("", 8, 0, 0, "Warning: Please select at least one line.")]
@@ -120,7 +146,7 @@ public class AbsencesPanelTests
         {
             Open();
             var page = Post(a[0], "ASPxButtonJustify_Click");
-            Assert.Equal(a[1], page.AlertType + ": " + page.AlertMessage);
+            Assert.Equal(a[1], string.Join("\n", page.Alerts));
         });
         bool converted = alert.StartsWith("Success");
         Assert.Equal(converted ? 0L : 1L, Value("SELECT count(*) FROM absences WHERE hours = " + hours));

@@ -68,7 +68,7 @@ public class TsrImportTests
             Assert.Equal(new[] { "M 08:00", "N 22:00" }, page.dtExcel5.Rows.Cast<DataRow>().Select(r => r["name"] + " " + ((DateTime)r["h1"]).ToString("HH:mm")));
             Click(page, "ButtonImport_Click");
             Click(page, "ButtonImport_Click");
-            Assert.Equal(Resx.DataAddedSuccessfully, page.AlertMessage);
+            Assert.Equal("Success: " + Resx.DataAddedSuccessfully, page.Alerts.Last());
             Assert.Equal("Import of daily plans: M ; N ; ", PortalHost.Db.Scalar("SELECT messageEN FROM systemAudit WHERE idSystemAuditType = @p0 LIMIT 1", AppIdentifiers.idSystemAuditTypeAction));
 
             var crud = page.TimeTrackLogic.Logic.CrudService;
@@ -85,10 +85,10 @@ public class TsrImportTests
             Assert.Equal("Daily plan M", PortalHost.Db.Scalar("SELECT messageEN FROM systemAudit WHERE idSystemAuditType = @p0", AppIdentifiers.idSystemAuditTypeDelete));
             // The roster has no Chorários record: the error, the import disabled, and an import refused.
             PreviewPlans(page, "tsr_roster.xml");
-            Assert.Equal(Resx.TheXmlFileContainsNoInformationAboutWorkPlans, page.AlertMessage);
+            Assert.Equal("Error: " + Resx.TheXmlFileContainsNoInformationAboutWorkPlans, page.Alerts.Last());
             Assert.False(PortalHost.Get<ASPxButton>(page, "ASPxButton1").Enabled);
             Click(page, "ButtonImport_Click");
-            Assert.Equal(Resx.ThereAreNoPlansToImportDiariesPleaseViewTheFirst, page.AlertMessage);
+            Assert.Equal("Error: " + Resx.ThereAreNoPlansToImportDiariesPleaseViewTheFirst, page.Alerts.Last());
         });
     }
 
@@ -121,10 +121,10 @@ public class TsrImportTests
                 page.dtExcel6.Rows.Cast<DataRow>().Select(r => r["employee"] + " " + r["emplName"] + " " + r["idSchedule"]));
 
             Click(page, "ASPxButton2_Click");
-            Assert.Equal(Resx.ThereAreNotAddedToTheEmployeeApplicationAddThemOrElemineThemFromTheList, page.AlertMessage);
+            Assert.Equal("Error: " + Resx.ThereAreNotAddedToTheEmployeeApplicationAddThemOrElemineThemFromTheList, page.Alerts.Last());
             RemoveFirstRow(page, "ASPxGridView2", "ASPxButton3_Click");
             Click(page, "ASPxButton2_Click");
-            Assert.Equal(Resx.DataAddedSuccessfully, page.AlertMessage);
+            Assert.Equal("Success: " + Resx.DataAddedSuccessfully, page.Alerts.Last());
             Click(page, "ASPxButton2_Click");
 
             Guid profile = crud.Get<EmployeeDto>(Employee).IdProfile.Value;
@@ -152,7 +152,7 @@ public class TsrImportTests
             PreviewRoster(page);
             RemoveFirstRow(page, "ASPxGridView2", "ASPxButton3_Click");
             Click(page, "ASPxButton2_Click");
-            Assert.Equal(Resx.TheDailyPlanWithTheName + " M " + Resx.OtFoundPleaseAddIt, page.AlertMessage);
+            Assert.Equal("Error: " + Resx.TheDailyPlanWithTheName + " M " + Resx.OtFoundPleaseAddIt, page.Alerts.Last());
             Assert.NotEqual(Guid.Empty, crud.Get<MonthScheduleDto>(monthId).Day5);
 
             PreviewPlans(page, "tsr_plans.xml");

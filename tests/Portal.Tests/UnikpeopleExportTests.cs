@@ -108,20 +108,20 @@ public class UnikpeopleExportTests : IClassFixture<UnikpeopleStubs>
         {
             var page = Open(Department, "2026-03-31", "2026-03-01");
             Click(page, "ButtonConsult_Click");
-            Assert.Equal(("Error", Resx.TheStartDateMayNotExceedTheEndDate), (page.AlertType, page.AlertMessage));
+            Assert.Equal("Error: " + Resx.TheStartDateMayNotExceedTheEndDate, page.Alerts.Last());
 
             page = Open(null);
             Click(page, "ButtonConsult_Click");
-            Assert.Equal(("Warning", Resx.YouMustSelectAtLeastOneEmployee), (page.AlertType, page.AlertMessage));
+            Assert.Equal("Warning: " + Resx.YouMustSelectAtLeastOneEmployee, page.Alerts.Last());
 
             page = Open(Rui);
             ((ASPxListBox)PortalHost.Get<ASPxDropDownEdit>(page, "ASPxDropDownEditTypes").FindControl("listBoxTypes")).Items.ForEach(i => i.Selected = false);
             Click(page, "ButtonConsult_Click");
-            Assert.Equal(("Info", Resx.NoDataToDisplayCheckIfHaveCodesParameterized), (page.AlertType, page.AlertMessage));
+            Assert.Equal("Info: " + Resx.NoDataToDisplayCheckIfHaveCodesParameterized, page.Alerts.Last());
 
             page = Open(Rui, "2026-03-01", "2026-03-08");
             Click(page, "ButtonConsult_Click");
-            Assert.Equal(("Info", Resx.NoDataToDisplayCheckIfHaveCodesParameterized), (page.AlertType, page.AlertMessage));
+            Assert.Equal("Info: " + Resx.NoDataToDisplayCheckIfHaveCodesParameterized, page.Alerts.Last());
             Assert.Empty(page.ExportRows);
         });
     }
@@ -135,7 +135,7 @@ public class UnikpeopleExportTests : IClassFixture<UnikpeopleStubs>
             Click(page, "ButtonConsult_Click");
             Connect(page, "E1");
             Click(page, "ButtonExport_Click");
-            Assert.Equal(("Success", "Export: 3 Records OK"), (page.AlertType, page.AlertMessage));
+            Assert.Equal("Success: Export: 3 Records OK", page.Alerts.Last());
 
             // The HR number when there is one, else the number; the absence's two meal allowances as subsidies.
             var assiduity = Records("assiduity", "E1");
@@ -154,16 +154,16 @@ public class UnikpeopleExportTests : IClassFixture<UnikpeopleStubs>
             var page = Open(Department);
             Connect(page, "E2");
             Click(page, "ButtonExport_Click");
-            Assert.Equal(("Error", Resx.TheTableHasNoData), (page.AlertType, page.AlertMessage));
+            Assert.Equal("Error: " + Resx.TheTableHasNoData, page.Alerts.Last());
 
             Click(page, "ButtonConsult_Click");
             Connect(page, "");
             Click(page, "ButtonExport_Click");
-            Assert.Equal(("Error", Resx.YouMustFillAllFieldsWithValidValues), (page.AlertType, page.AlertMessage));
+            Assert.Equal("Error: " + Resx.YouMustFillAllFieldsWithValidValues, page.Alerts.Last());
 
             Connect(page, "E2", "intruder");
             Click(page, "ButtonExport_Click");
-            Assert.Equal(("Error", Resx.AnErrorOccurredCommunicatingWithTheServerPleaseCheckYourConnectionAndTryAgain), (page.AlertType, page.AlertMessage));
+            Assert.Equal("Error: " + Resx.AnErrorOccurredCommunicatingWithTheServerPleaseCheckYourConnectionAndTryAgain, page.Alerts.Last());
             Assert.Empty(Records("assiduity", "E2"));
             Assert.Empty(Records("extra-hours", "E2"));
         });
@@ -180,7 +180,7 @@ public class UnikpeopleExportTests : IClassFixture<UnikpeopleStubs>
             Click(page, "ButtonConsult_Click");
             Connect(page, "E3");
             Click(page, "ButtonExport_Click");
-            Assert.Equal(("Warning", "Export: 2 OK, 2 " + Resx.AnErrorOccurred), (page.AlertType, page.AlertMessage));
+            Assert.Equal("Warning: Export: 2 OK, 2 " + Resx.AnErrorOccurred, page.Alerts.Last());
             Assert.Equal(2, Records("assiduity", "E3").Length);
             Assert.Empty(Records("extra-hours", "E3"));
         });
