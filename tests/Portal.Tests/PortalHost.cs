@@ -57,6 +57,8 @@ public static class PortalHost
     /// <summary>The HTML of the last request.</summary>
     public static string Html { get; private set; }
 
+    private static string htmlPath;
+
     /// <summary>Starts a new session, signed in as the user of that login.</summary>
     public static void SignIn(string login)
     {
@@ -66,11 +68,11 @@ public static class PortalHost
             20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
     }
 
-    /// <summary>A GET of the page (path from the web root), or with form ("a=1&amp;b=2") a postback with the last page's hidden
-    /// fields; a named handler is called with (page, args) after Load.</summary>
+    /// <summary>A GET of the page (path from the web root), or with form ("a=1&amp;b=2") a postback with the hidden fields of the
+    /// last request, when it was of the same page; a named handler is called with (page, args) after Load.</summary>
     public static BasePageExtended Request(string path, string query = "", string form = null, string handler = null, EventArgs args = null)
     {
-        foreach (Match field in Regex.Matches((form == null ? null : Html) ?? "", "id=\"(__VIEWSTATE|__EVENTVALIDATION)\" value=\"([^\"]*)\""))
+        foreach (Match field in Regex.Matches((form == null || path != htmlPath ? null : Html) ?? "", "id=\"(__VIEWSTATE|__EVENTVALIDATION)\" value=\"([^\"]*)\""))
             form = field.Groups[1].Value + "=" + HttpUtility.UrlEncode(field.Groups[2].Value) + "&" + form;
         var output = new StringWriter();
         var context = new HttpContext(new Worker(path, query, form, output));
@@ -83,6 +85,7 @@ public static class PortalHost
         page.ProcessRequest(context);
         context.Response.Flush();
         Html = output.ToString();
+        htmlPath = path;
         return page;
     }
 
