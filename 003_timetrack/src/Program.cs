@@ -51,9 +51,10 @@ namespace time.track
             protected override void OnStop()
             {
                 _shutdownEvent.Set();
-                // Releasing autoEvent lets Start return and dispose the timer. _shutdownEvent is
-                // only set and disposed here.
-                Program.autoEvent.Set();
+                // Releasing autoEvent lets Start return and dispose the timer; before the worker
+                // thread has created it there is nothing to release. _shutdownEvent is only set
+                // and disposed here.
+                Program.autoEvent?.Set();
             }
 
             protected override void Dispose(bool disposing)
@@ -160,14 +161,13 @@ namespace time.track
                 listServices.Add(new timetrackService("", false));
             }
 
-            foreach (var service in listServices)
+            foreach (var service in listServices.ToList())
             {
-                // One client without a connection string stops startup for every client, because
-                // Start returns before the timer is created.
+                // A client without a connection string is left out; the others still run.
                 if (string.IsNullOrEmpty(service.SqlConnectionString))
                 {
                     AppLog.Log.Info("Client " + service.ClientId + " does not have a database or it is invalid!");
-                    return;
+                    listServices.Remove(service);
                 }
             }
 

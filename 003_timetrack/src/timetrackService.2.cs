@@ -83,10 +83,10 @@ namespace time.track
                         DateTime exitDate = employee.resignationDate > employee.admissionDate ? employee.resignationDate : new DateTime(2100, 12, 31);
                         // The employee is enabled while the exit date is today or later, so a
                         // resignation already in the past disables the record.
-                        bool enable = exitDate >= DateTime.Now;
-                        // An existing record matches on either the parsed number or the raw HR id,
-                        // and its number is then overwritten with the parsed one.
-                        var employeeDto = Logic.AuxiliarTables.Employees.FirstOrDefault(x => x.Number == number || x.RhEmployeeNumber == employee.employeeId);
+                        bool enable = exitDate >= DateTime.Today;
+                        // An existing record matches on the raw HR id, or on the parsed number when
+                        // it has no HR id yet, and its number is then overwritten with the parsed one.
+                        var employeeDto = Logic.AuxiliarTables.Employees.FirstOrDefault(x => x.RhEmployeeNumber == employee.employeeId || (x.Number == number && string.IsNullOrEmpty(x.RhEmployeeNumber)));
                         if (employeeDto == null)
                         {
                             employeeDto = new EmployeeDto()

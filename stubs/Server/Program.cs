@@ -36,8 +36,9 @@ namespace Stubs
 
         public static void Main(string[] args)
         {
-            Start(args.Length > 0 ? int.Parse(args[0]) : 8085, args);
-            Console.WriteLine("Stubs server on http://127.0.0.1:" + (args.Length > 0 ? args[0] : "8085") + "/");
+            int port = args.Length > 0 && !args[0].StartsWith("--") ? int.Parse(args[0]) : 8085;
+            Start(port, args);
+            Console.WriteLine("Stubs server on http://127.0.0.1:" + port + "/");
             Thread.Sleep(Timeout.Infinite);
         }
 

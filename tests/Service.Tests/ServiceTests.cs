@@ -157,11 +157,11 @@ public class ServiceTests : IDisposable
     [Fact]
     public void EmployeesPastTheirExitDateAreDisabled()
     {
-        Guid gone = Employee(1, exit: yesterday), stays = Employee(2, exit: DateTime.Today.AddDays(1));
+        Guid gone = Employee(1, exit: yesterday), stays = Employee(2, exit: DateTime.Today.AddDays(1)), lastDay = Employee(3, exit: DateTime.Today);
 
         service.DbMethods.UpdateInactiveUsersInAccess();
 
-        Assert.Equal(new object[] { false, true }, Rows("SELECT enable FROM employees ORDER BY number").Select(r => r["enable"]));
+        Assert.Equal(new object[] { false, true, true }, Rows("SELECT enable FROM employees ORDER BY number").Select(r => r["enable"]));
     }
 
     [Fact]
@@ -264,17 +264,20 @@ public class ServiceTests : IDisposable
         Guid eva = Employee(5);
         Post("uman/employees", @"[
             {companyToken:'ACME', departmentId:'D10', departmentDescription:'Sales', employeeId:'AB-0123', name:'Carla', admissionDate:'2020-01-01', resignationDate:'0001-01-01'},
-            {companyToken:'ACME', departmentId:'D10', departmentDescription:'Sales', employeeId:'HR-5', name:'Eva', admissionDate:'2019-01-01', resignationDate:'" + yesterday.ToString("s") + "'}]");
+            {companyToken:'ACME', departmentId:'D10', departmentDescription:'Sales', employeeId:'HR-5', name:'Eva', admissionDate:'2019-01-01', resignationDate:'" + yesterday.ToString("s") + @"'},
+            {companyToken:'ACME', departmentId:'D10', departmentDescription:'Sales', employeeId:'HR-7', name:'Rui', admissionDate:'2019-01-01', resignationDate:'" + DateTime.Today.ToString("s") + "'}]");
         service.UManApiUrl = "http://127.0.0.1:18085/uman/";
         service.UManLogin = service.UManPassword = "uman";
 
         service.ProcessService();
-        for (int i = 0; i < 50 && Rows("SELECT 1 FROM employees WHERE companyNumber = 'ACME'").Length < 2; i++) Thread.Sleep(200);
+        for (int i = 0; i < 50 && Rows("SELECT 1 FROM employees WHERE companyNumber = 'ACME'").Length < 3; i++) Thread.Sleep(200);
 
         var rows = Rows("SELECT e.*, d.code, d.name AS department FROM employees e JOIN departments d USING (idDepartment) ORDER BY number");
         Assert.Equal(new object[] { 5, "Eva", "HR-5", false, yesterday, "D10" }, new[] { "number", "name", "rhEmployeeNumber", "enable", "exitDateDecrypt", "code" }.Select(c => rows[0][c]));
         Assert.Equal(eva, rows[0]["idEmployees"]);
-        Assert.Equal(new object[] { 123, "Carla", true, new DateTime(2100, 12, 31), "Sales" }, new[] { "number", "name", "enable", "exitDateDecrypt", "department" }.Select(c => rows[1][c]));
+        // Rui's last day is today: still enabled.
+        Assert.Equal(new object[] { 7, true, DateTime.Today }, new[] { "number", "enable", "exitDateDecrypt" }.Select(c => rows[1][c]));
+        Assert.Equal(new object[] { 123, "Carla", true, new DateTime(2100, 12, 31), "Sales" }, new[] { "number", "name", "enable", "exitDateDecrypt", "department" }.Select(c => rows[2][c]));
         Assert.Single(Rows("SELECT 1 FROM departments WHERE code = 'D10'"));
     }
 }

@@ -18,10 +18,10 @@ namespace DataLayer
             return db.Query("SELECT * FROM employees WHERE idEmployees = @p0::uuid AND (@p1 OR enable)", idEmployee, includeDisabled);
         }
 
-        /// <summary>Disables the employees whose exit date has passed.</summary>
+        /// <summary>Disables the employees whose exit date has passed (an exit date of today is their last day).</summary>
         public void UpdateInactiveUsersInAccess()
         {
-            db.Execute("UPDATE employees SET enable = false WHERE enable AND exitDateDecrypt < now()");
+            db.Execute("UPDATE employees SET enable = false WHERE enable AND exitDateDecrypt < @p0", DateTime.Today);
         }
 
         public DataTable GetMovimentsNotTrated()
