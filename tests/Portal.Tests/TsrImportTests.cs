@@ -105,13 +105,14 @@ public class TsrImportTests
         });
     }
 
-    [Fact]
-    public void WorkPlansGiveAnEmployeeOnTheDefaultProfileTheirOwn()
+    [Theory, InlineData(false), InlineData(true)]
+    public void WorkPlansGiveAnEmployeeOnTheDefaultProfileOrWithNoneTodayTheirOwn(bool noProfileToday)
     {
-        PortalHost.Run(() =>
+        PortalHost.Run(noProfileToday, none =>
         {
-            // The default profile's record covers the imported February: the month goes to the profile the import gives.
-            var page = Open(AppIdentifiers.idProfile, new DateTime(2020, 1, 1));
+            // The default profile's record covers the imported February, or the employee's own one only starts tomorrow:
+            // the month goes to the profile the import gives.
+            var page = none ? Open(OwnProfile, DateTime.Today.AddDays(1)) : Open(AppIdentifiers.idProfile, new DateTime(2020, 1, 1));
             PreviewPlans(page, "tsr_plans.xml");
             Click(page, "ButtonImport_Click");
             var crud = page.TimeTrackLogic.Logic.CrudService;

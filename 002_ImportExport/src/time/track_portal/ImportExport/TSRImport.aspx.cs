@@ -453,9 +453,9 @@ namespace time.track_portal.ImportExport
                         ShowAlertBox(track.resources.Resources.Localization.Resx.ThereAreNotAddedToTheEmployeeApplicationAddThemOrElemineThemFromTheList, "Error");
                         return;
                     }
-                    // Employees without a current profile get a new one named after their number,
-                    // so schedules are tied to the employee rather than shared.
-                    if (emplProfile == AppIdentifiers.idProfile.ToString())
+                    // Employees on the Default profile or without a current one get a new one named
+                    // after their number, so schedules are tied to the employee rather than shared.
+                    if (emplProfile == AppIdentifiers.idProfile.ToString() || emplProfile == "-1")
                     {
                         emplProfile = TimeTrackLogic.Logic.Core.AddProfileDto(emplNr.ToString(), "TSR Import", "", "", true, true).IdProfile.ToString();
                         // "1", "0" and "-1" are treated as failed creation results, not as real
@@ -696,92 +696,95 @@ namespace time.track_portal.ImportExport
             int id = 0;
             // Clearing first means a second preview replaces, not appends to, the earlier one.
             dtExcel6.Rows.Clear();
-            while (reader.Read())
+            try
             {
-                if (reader.NodeType == XmlNodeType.Element)
+                while (reader.Read())
                 {
-                    try
+                    if (reader.NodeType == XmlNodeType.Element)
                     {
-                        // The parser expects a fixed child order; each Read steps over one node,
-                        // including whitespace, so any change in layout or indentation makes the
-                        // name checks fail and the record is silently dropped.
-                        if (reader.Name == "Consulta2")
+                        try
                         {
-                            reader.Read();
-                            reader.Read();
-                            if (reader.Name == "Ano")
+                            // The parser expects a fixed child order; each Read steps over one node,
+                            // including whitespace, so any change in layout or indentation makes the
+                            // name checks fail and the record is silently dropped.
+                            if (reader.Name == "Consulta2")
                             {
-                                int year = reader.ReadElementContentAsInt();
-                                int month = 0;
-                                int day = 0;
-                                int idEmpl = 0;
-                                string cod = string.Empty;
-
                                 reader.Read();
-                                if (reader.Name == "Mês")
+                                reader.Read();
+                                if (reader.Name == "Ano")
                                 {
-                                    month = reader.ReadElementContentAsInt();
-                                    reader.Read();
-                                    if (reader.Name == "Dia")
-                                    {
-                                        day = reader.ReadElementContentAsInt();
-                                        // Five Reads here step over the elements between Dia and
-                                        // CódigoFunc without reading them.
-                                        reader.Read();
-                                        reader.Read();
-                                        reader.Read();
-                                        reader.Read();
-                                        reader.Read();
-                                        if (reader.Name == "CódigoFunc")
-                                        {
-                                            idEmpl = reader.ReadElementContentAsInt();
-                                            reader.Read();
-                                            if (reader.Name == "CódigoSectTurno")
-                                            {
-                                                cod = reader.ReadElementContentAsString();
-                                                DateTime h1 = new DateTime(), h2 = new DateTime(), h3 = new DateTime(), h4 = new DateTime(), temp = new DateTime();
-                                                reader.Read();
-                                                if (reader.Name == "Expr1")
-                                                {
-                                                    h1 = reader.ReadElementContentAsDateTime();
-                                                    reader.Read();
-                                                    if (reader.Name == "Expr2")
-                                                    {
-                                                        h2 = reader.ReadElementContentAsDateTime();
-                                                        reader.Read();
-                                                        if (reader.Name == "Expr3")
-                                                        {
-                                                            h3 = reader.ReadElementContentAsDateTime();
-                                                            reader.Read();
-                                                            if (reader.Name == "Expr4")
-                                                            {
-                                                                h4 = reader.ReadElementContentAsDateTime();
-                                                                // The id counts accepted records, so it can also
-                                                                // grow for rows later dropped as all-midnight.
-                                                                id++;
-                                                                // Unknown employees still get a row, shown with the
-                                                                // not-found text, so the user can see and remove
-                                                                // them before importing.
-                                                                string name = track.resources.Resources.Localization.Resx.NotFoundF;
-                                                                string idScheduleMonth = "0";
+                                    int year = reader.ReadElementContentAsInt();
+                                    int month = 0;
+                                    int day = 0;
+                                    int idEmpl = 0;
+                                    string cod = string.Empty;
 
-                                                                DataTable employee = TimeTrackLogic.DbMethods.GetEmployeeFromNumber(idEmpl, false, false);
-                                                                if (employee != null && employee.Rows.Count > 0)
+                                    reader.Read();
+                                    if (reader.Name == "Mês")
+                                    {
+                                        month = reader.ReadElementContentAsInt();
+                                        reader.Read();
+                                        if (reader.Name == "Dia")
+                                        {
+                                            day = reader.ReadElementContentAsInt();
+                                            // Five Reads here step over the elements between Dia and
+                                            // CódigoFunc without reading them.
+                                            reader.Read();
+                                            reader.Read();
+                                            reader.Read();
+                                            reader.Read();
+                                            reader.Read();
+                                            if (reader.Name == "CódigoFunc")
+                                            {
+                                                idEmpl = reader.ReadElementContentAsInt();
+                                                reader.Read();
+                                                if (reader.Name == "CódigoSectTurno")
+                                                {
+                                                    cod = reader.ReadElementContentAsString();
+                                                    DateTime h1 = new DateTime(), h2 = new DateTime(), h3 = new DateTime(), h4 = new DateTime(), temp = new DateTime();
+                                                    reader.Read();
+                                                    if (reader.Name == "Expr1")
+                                                    {
+                                                        h1 = reader.ReadElementContentAsDateTime();
+                                                        reader.Read();
+                                                        if (reader.Name == "Expr2")
+                                                        {
+                                                            h2 = reader.ReadElementContentAsDateTime();
+                                                            reader.Read();
+                                                            if (reader.Name == "Expr3")
+                                                            {
+                                                                h3 = reader.ReadElementContentAsDateTime();
+                                                                reader.Read();
+                                                                if (reader.Name == "Expr4")
                                                                 {
-                                                                    name = employee.Rows[0]["name"].ToString();
+                                                                    h4 = reader.ReadElementContentAsDateTime();
+                                                                    // The id counts accepted records, so it can also
+                                                                    // grow for rows later dropped as all-midnight.
+                                                                    id++;
+                                                                    // Unknown employees still get a row, shown with the
+                                                                    // not-found text, so the user can see and remove
+                                                                    // them before importing.
+                                                                    string name = track.resources.Resources.Localization.Resx.NotFoundF;
+                                                                    string idScheduleMonth = "0";
+
+                                                                    DataTable employee = TimeTrackLogic.DbMethods.GetEmployeeFromNumber(idEmpl, false, false);
+                                                                    if (employee != null && employee.Rows.Count > 0)
+                                                                    {
+                                                                        name = employee.Rows[0]["name"].ToString();
+                                                                    }
+                                                                    // The plan code is matched against schedule names;
+                                                                    // "0" marks no match and later blocks the import.
+                                                                    ScheduleDto scheduleQuery = TimeTrackLogic.Logic.CrudService.GetByColumn<ScheduleDto>(cod.ToString(), "Name").FirstOrDefault();
+                                                                    if (scheduleQuery != null)
+                                                                    {
+                                                                        idScheduleMonth = scheduleQuery.IdSchedules.ToString();
+                                                                    }
+                                                                    temp = new DateTime(h4.Year, h4.Month, h4.Day);
+                                                                    // As with daily plans, records whose four times are
+                                                                    // all midnight carry no hours and are left out.
+                                                                    if (!(h1 == temp && h2 == temp && h3 == temp && h4 == temp))
+                                                                        dtExcel6.Rows.Add(id, year, month, day, idEmpl, name, cod, idScheduleMonth);
                                                                 }
-                                                                // The plan code is matched against schedule names;
-                                                                // "0" marks no match and later blocks the import.
-                                                                ScheduleDto scheduleQuery = TimeTrackLogic.Logic.CrudService.GetByColumn<ScheduleDto>(cod.ToString(), "Name").FirstOrDefault();
-                                                                if (scheduleQuery != null)
-                                                                {
-                                                                    idScheduleMonth = scheduleQuery.IdSchedules.ToString();
-                                                                }
-                                                                temp = new DateTime(h4.Year, h4.Month, h4.Day);
-                                                                // As with daily plans, records whose four times are
-                                                                // all midnight carry no hours and are left out.
-                                                                if (!(h1 == temp && h2 == temp && h3 == temp && h4 == temp))
-                                                                    dtExcel6.Rows.Add(id, year, month, day, idEmpl, name, cod, idScheduleMonth);
                                                             }
                                                         }
                                                     }
@@ -792,14 +795,24 @@ namespace time.track_portal.ImportExport
                                 }
                             }
                         }
-                    }
-                    catch (Exception ex)
-                    {
-                        AppLog.Log.Error("Integration_TSR - MonthSchedule Error parsing XML.", ex);
+                        catch (Exception ex)
+                        {
+                            AppLog.Log.Error("Integration_TSR - MonthSchedule Error parsing XML.", ex);
+                        }
                     }
                 }
             }
-            reader.Close();
+            catch (Exception ex)
+            {
+                // A malformed file, or one no longer in the temp folder, fails the read itself.
+                AppLog.Log.Error("Integration_TSR - MonthSchedule Error reading XML.", ex);
+                ShowAlertBox(track.resources.Resources.Localization.Resx.TheSelectedFileIsInvalidPleaseSelectAnother, "Error");
+                return;
+            }
+            finally
+            {
+                reader.Close();
+            }
             if (dtExcel6.Rows.Count == 0)
             {
                 ShowAlertBox(track.resources.Resources.Localization.Resx.TheXmlFileContainsNoInformationAboutWorkPlans, "Error");
@@ -837,49 +850,52 @@ namespace time.track_portal.ImportExport
             reader.XmlResolver = null;
             int id = 0;
             dtExcel5.Rows.Clear();
-            while (reader.Read())
+            try
             {
-                if (reader.NodeType == XmlNodeType.Element)
+                while (reader.Read())
                 {
-                    try
+                    if (reader.NodeType == XmlNodeType.Element)
                     {
-                        // Same fixed element order as the roster parser; any change to the layout
-                        // drops records silently.
-                        if (reader.Name == "Chorários")
+                        try
                         {
-                            reader.Read();
-                            reader.Read();
-                            if (reader.Name == "CódigoSectTurno")
+                            // Same fixed element order as the roster parser; any change to the layout
+                            // drops records silently.
+                            if (reader.Name == "Chorários")
                             {
-                                string name = reader.ReadElementContentAsString();
-                                DateTime h1 = new DateTime(), h2 = new DateTime(), h3 = new DateTime(), h4 = new DateTime(), temp = new DateTime();
                                 reader.Read();
-                                if (reader.Name == "Expr1")
+                                reader.Read();
+                                if (reader.Name == "CódigoSectTurno")
                                 {
-                                    h1 = reader.ReadElementContentAsDateTime();
+                                    string name = reader.ReadElementContentAsString();
+                                    DateTime h1 = new DateTime(), h2 = new DateTime(), h3 = new DateTime(), h4 = new DateTime(), temp = new DateTime();
                                     reader.Read();
-                                    if (reader.Name == "Expr2")
+                                    if (reader.Name == "Expr1")
                                     {
-                                        h2 = reader.ReadElementContentAsDateTime();
+                                        h1 = reader.ReadElementContentAsDateTime();
                                         reader.Read();
-                                        if (reader.Name == "Expr3")
+                                        if (reader.Name == "Expr2")
                                         {
-                                            h3 = reader.ReadElementContentAsDateTime();
+                                            h2 = reader.ReadElementContentAsDateTime();
                                             reader.Read();
-                                            if (reader.Name == "Expr4")
+                                            if (reader.Name == "Expr3")
                                             {
-                                                h4 = reader.ReadElementContentAsDateTime();
-                                                id++;
-                                                temp = new DateTime(h4.Year, h4.Month, h4.Day);
-                                                if (!(h1 == temp && h2 == temp && h3 == temp && h4 == temp))
+                                                h3 = reader.ReadElementContentAsDateTime();
+                                                reader.Read();
+                                                if (reader.Name == "Expr4")
                                                 {
-                                                    // Only the first record for each plan name is kept,
-                                                    // so later duplicates with different times are
-                                                    // ignored.
-                                                    if (!schedules.Contains(name))
+                                                    h4 = reader.ReadElementContentAsDateTime();
+                                                    id++;
+                                                    temp = new DateTime(h4.Year, h4.Month, h4.Day);
+                                                    if (!(h1 == temp && h2 == temp && h3 == temp && h4 == temp))
                                                     {
-                                                        schedules.Add(name);
-                                                        dtExcel5.Rows.Add(id, name, h1, h2, h3, h4);
+                                                        // Only the first record for each plan name is kept,
+                                                        // so later duplicates with different times are
+                                                        // ignored.
+                                                        if (!schedules.Contains(name))
+                                                        {
+                                                            schedules.Add(name);
+                                                            dtExcel5.Rows.Add(id, name, h1, h2, h3, h4);
+                                                        }
                                                     }
                                                 }
                                             }
@@ -888,14 +904,24 @@ namespace time.track_portal.ImportExport
                                 }
                             }
                         }
-                    }
-                    catch (Exception ex)
-                    {
-                        AppLog.Log.Error("Integration_TSR - Error parsing XML.", ex);
+                        catch (Exception ex)
+                        {
+                            AppLog.Log.Error("Integration_TSR - Error parsing XML.", ex);
+                        }
                     }
                 }
             }
-            reader.Close();
+            catch (Exception ex)
+            {
+                // A malformed file, or one no longer in the temp folder, fails the read itself.
+                AppLog.Log.Error("Integration_TSR - Error reading XML.", ex);
+                ShowAlertBox(track.resources.Resources.Localization.Resx.TheSelectedFileIsInvalidPleaseSelectAnother, "Error");
+                return;
+            }
+            finally
+            {
+                reader.Close();
+            }
             if (dtExcel5.Rows.Count == 0)
             {
                 ShowAlertBox(track.resources.Resources.Localization.Resx.TheXmlFileContainsNoInformationAboutWorkPlans, "Error");
