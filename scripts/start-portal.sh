@@ -3,7 +3,7 @@
 # 127.0.0.1:9000 behind nginx on 127.0.0.1:8080. Logs, pids and nginx's temp files go under run/.
 set -euo pipefail
 root=$(cd "$(dirname "$0")/.." && pwd)
-web=$root/002_ImportExport/src
+web=$root/Portal
 run=$root/run
 mkdir -p "$run/nginx" "$run/temp"
 dotnet build "$web/Portal.csproj" -nologo -v q

@@ -4,8 +4,8 @@
 # For an hour-bound job: FAKETIME='2026-12-14 03:30:00' scripts/start-service.sh
 set -euo pipefail
 cd "$(dirname "$0")/.."
-dotnet build 003_timetrack/timetrack.csproj -nologo -v q
+dotnet build timetrack/timetrack.csproj -nologo -v q
 bash db/setup.sh timetrack
 mkdir -p run && cd run
 export MONO_IOMAP=all
-exec ${FAKETIME:+faketime "$FAKETIME"} mono-service --no-daemon -l:timetrack.lock ../003_timetrack/bin/Debug/net48/timetrack.exe
+exec ${FAKETIME:+faketime "$FAKETIME"} mono-service --no-daemon -l:timetrack.lock ../timetrack/bin/Debug/net48/timetrack.exe

@@ -32,7 +32,7 @@ public static class PortalHost
         if (remote == null)
         {
             string tests = Path.GetDirectoryName(new Uri(typeof(PortalHost).Assembly.CodeBase).LocalPath);
-            string web = Path.GetFullPath(Path.Combine(tests, "../../../../../002_ImportExport/src"));
+            string web = Path.GetFullPath(Path.Combine(tests, "../../../../../Portal"));
             foreach (string dll in new[] { "Portal.Tests.dll", "xunit.assert.dll", "xunit.core.dll", "xunit.abstractions.dll" })
                 File.Copy(Path.Combine(tests, dll), Path.Combine(web, "bin", dll), true);
             remote = (Remote)ApplicationHost.CreateApplicationHost(typeof(Remote), "/", web);

@@ -36,7 +36,7 @@ public class TsrImportTests
     // Uploads a file here through the page's handler, as the upload control does, then previews it.
     private static void Preview(BasePageExtended page, string upload, string file, string consult)
     {
-        var data = new MemoryStream(File.ReadAllBytes(HttpRuntime.AppDomainAppPath + "../../tests/Portal.Tests/" + file));
+        var data = new MemoryStream(File.ReadAllBytes(HttpRuntime.AppDomainAppPath + "../tests/Portal.Tests/" + file));
         PortalHost.Invoke(page, upload, page, New<FileUploadCompleteEventArgs>(New<UploadedFile>(New<HttpPostedFile>(file, "text/xml", data, 0L, data.Length))));
         Click(page, consult);
     }

@@ -3,7 +3,7 @@ using track.application.Logic;
 
 // Stand-in for the product's licence component: it finds no licence and always refuses
 // (no module, no SMS quota, a cloud demo with a movement limit of 0). Nothing here can be set to pass it.
-// The service knows it as time.track.framework.Licence (003_timetrack/src/Licence.cs); it is not
+// The service knows it as time.track.framework.Licence (timetrack/src/Licence.cs); it is not
 // declared under that name here, because a time.track namespace in this library would hide the
 // track.* namespaces from code inside time.track_portal.*.
 namespace track.framework
