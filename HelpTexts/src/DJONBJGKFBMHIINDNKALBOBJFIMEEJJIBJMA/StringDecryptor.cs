@@ -9,7 +9,7 @@ using System.Text;
 
 namespace DJONBJGKFBMHIINDNKALBOBJFIMEEJJIBJMA
 {
-    internal partial class JFAPANBDMFNIMDDBPFHCFKOMCCLLGBFGBNMH
+    internal partial class StringDecryptor
     {
         /// <summary>
         /// Entries are keyed by byte offset into the table. Later calls hit the cache, so each
@@ -19,7 +19,7 @@ namespace DJONBJGKFBMHIINDNKALBOBJFIMEEJJIBJMA
         internal static string DecryptString(int offset)
         {
             // The table loads lazily on the first call, whatever offset was asked for.
-            if (ToGatkDwM.Length == 0)
+            if (stringTable.Length == 0)
             {
                 LoadStringTable(offset);
             }
@@ -27,20 +27,20 @@ namespace DJONBJGKFBMHIINDNKALBOBJFIMEEJJIBJMA
             // Each table entry is a 4-byte word, so offset / 4 is its slot. A stored index of zero
             // or less counts as not cached yet.
             int slot = offset / 4;
-            if (twFHJo2hv[slot] > 0)
+            if (cacheSlots[slot] > 0)
             {
-                return ((string[])GtHhE0yTv)[twFHJo2hv[slot]];
+                return cachedStrings[cacheSlots[slot]];
             }
 
             // The table word is a little-endian offset from the module's load address, not from
             // the table itself.
-            int entryOffset = BitConverter.ToInt32(ToGatkDwM, offset);
+            int entryOffset = BitConverter.ToInt32(stringTable, offset);
             // The process handle is opened once with VM-read access and reused for every later
             // read.
-            if (hdcU26aQH == IntPtr.Zero)
+            if (processHandle == IntPtr.Zero)
             {
                 const uint processVmRead = 16u;
-                hdcU26aQH = KPPANNBFDKJKFPLPLGLNBANHJJPOLDHJHLCE(processVmRead, 1, (uint)Process.GetCurrentProcess().Id);
+                processHandle = OpenProcess(processVmRead, 1, (uint)Process.GetCurrentProcess().Id);
             }
 
             // Each entry starts with a 4-byte length prefix. That many payload bytes follow
@@ -51,10 +51,10 @@ namespace DJONBJGKFBMHIINDNKALBOBJFIMEEJJIBJMA
             buffer = new byte[length];
             ReadImage(entryOffset + 4, buffer);
 
-            string text = Encoding.Unicode.GetString(EJIEADMBDJJDBNBKLEBAKEJCBOOMBMKAEBIK(buffer));
-            twFHJo2hv[slot] = MtFGBc19d;
-            ((string[])GtHhE0yTv)[MtFGBc19d] = text;
-            MtFGBc19d++;
+            string text = Encoding.Unicode.GetString(DecryptPayload(buffer));
+            cacheSlots[slot] = cacheCount;
+            cachedStrings[cacheCount] = text;
+            cacheCount++;
             return text;
         }
 
@@ -63,14 +63,14 @@ namespace DJONBJGKFBMHIINDNKALBOBJFIMEEJJIBJMA
             // The load address is chosen by pointer size. The 32-bit value is only set in 32-bit
             // processes.
             IntPtr address = IntPtr.Size == 4
-                ? new IntPtr(lQeBFJKw0 + offset)
-                : new IntPtr(BSbZ4ELw9 + offset);
-            OPAEDLGODLCIJBJELKJLAFFOLLGAOHINNIOC(hdcU26aQH, address, buffer, (uint)buffer.Length, out fHD5AcSGy);
+                ? new IntPtr(moduleBase32 + offset)
+                : new IntPtr(moduleBase64 + offset);
+            ReadProcessMemory(processHandle, address, buffer, (uint)buffer.Length, out bytesRead);
         }
 
         private static void LoadStringTable(int offset)
         {
-            Assembly assembly = typeof(JFAPANBDMFNIMDDBPFHCFKOMCCLLGBFGBNMH).Assembly;
+            Assembly assembly = typeof(StringDecryptor).Assembly;
             BinaryReader reader = new BinaryReader(assembly.GetManifestResourceStream("ad1fa496-86e9-465d-ad5f-e18a9611e72f"));
             reader.BaseStream.Position = 0L;
             byte[] data = reader.ReadBytes((int)reader.BaseStream.Length);
@@ -99,40 +99,40 @@ namespace DJONBJGKFBMHIINDNKALBOBJFIMEEJJIBJMA
             // Only offset -1 runs the CBC pass. Its output is then fed through Unscramble as well.
             if (offset == -1)
             {
-                SymmetricAlgorithm algorithm = NCAIBBILHJAAALJHJOMAAKEAKOANAFJBFMBM();
+                SymmetricAlgorithm algorithm = CreateAlgorithm();
                 algorithm.Mode = CipherMode.CBC;
                 ICryptoTransform decryptor = algorithm.CreateDecryptor(key, iv);
                 MemoryStream output = new MemoryStream();
                 CryptoStream cryptoStream = new CryptoStream(output, decryptor, CryptoStreamMode.Write);
                 cryptoStream.Write(data, 0, data.Length);
                 cryptoStream.FlushFinalBlock();
-                ToGatkDwM = output.ToArray();
-                if (ToGatkDwM.Length > 0)
+                stringTable = output.ToArray();
+                if (stringTable.Length > 0)
                 {
-                    GtHhE0yTv = new string[ToGatkDwM.Length / 4 + 1];
-                    twFHJo2hv = new int[ToGatkDwM.Length / 4 + 1];
+                    cachedStrings = new string[stringTable.Length / 4 + 1];
+                    cacheSlots = new int[stringTable.Length / 4 + 1];
                 }
                 output.Close();
                 cryptoStream.Close();
                 reader.Close();
-                data = ToGatkDwM;
+                data = stringTable;
             }
 
             // Unscramble always runs, whether or not the CBC pass ran.
-            ToGatkDwM = Unscramble(data, key);
-            if (ToGatkDwM.Length > 0)
+            stringTable = Unscramble(data, key);
+            if (stringTable.Length > 0)
             {
-                GtHhE0yTv = new string[ToGatkDwM.Length / 4 + 1];
-                twFHJo2hv = new int[ToGatkDwM.Length / 4 + 1];
+                cachedStrings = new string[stringTable.Length / 4 + 1];
+                cacheSlots = new int[stringTable.Length / 4 + 1];
             }
 
             if (IntPtr.Size == 4)
             {
-                lQeBFJKw0 = Marshal.GetHINSTANCE(assembly.GetModules()[0]).ToInt32();
+                moduleBase32 = Marshal.GetHINSTANCE(assembly.GetModules()[0]).ToInt32();
             }
             // The 64-bit base is always stored, even when a 32-bit process also stores the 32-bit
             // one.
-            BSbZ4ELw9 = Marshal.GetHINSTANCE(assembly.GetModules()[0]).ToInt64();
+            moduleBase64 = Marshal.GetHINSTANCE(assembly.GetModules()[0]).ToInt64();
         }
 
         private static byte[] Unscramble(byte[] data, byte[] key)
