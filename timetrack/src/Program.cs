@@ -149,7 +149,7 @@ namespace time.track
                             AppLog.Log.Info("Account, does not have service on cloud: " + split[0]);
                             // This instance is not added to listServices, so it is never processed
                             // by the timer.
-                            timetrackService newService = new timetrackService(split[0], true);
+                            new timetrackService(split[0], true);
                         }
                     }
                 }

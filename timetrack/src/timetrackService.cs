@@ -116,7 +116,7 @@ namespace time.track
                         // Waits one second before each superior to space out the data queries and
                         // file names. The file name has a one-second resolution, so without this
                         // pause two superiors could get the same path.
-                        System.Threading.Thread.Sleep(1000);
+                        Thread.Sleep(1000);
                     }
                     catch { }
 
@@ -164,8 +164,7 @@ namespace time.track
                         // Sorts the rows by the "number" column so the report lists employees in
                         // number order.
                         dv.Sort = "number asc";
-                        DataTable sortedDate = dv.ToTable();
-                        dtD = sortedDate.Copy();
+                        dtD = dv.ToTable();
                         report.addData(dtScheduleTableCopy, dtD.Copy(), startDate, endDate, "", false);
 
                         AppLog.Log.Debug(String.Format("{0} Save file to folder {1} ", UseCloud ? ClientId : "", SaveReportsFiles));
@@ -304,7 +303,7 @@ namespace time.track
                         {
                             AppLog.Log.Debug(String.Format("{0} SendEmail", UseCloud ? ClientId : ""));
 
-                            global::track.infrastructure.notifications.SmtpConfig smtpConfig = new global::track.infrastructure.notifications.SmtpConfig() {
+                            SmtpConfig smtpConfig = new SmtpConfig() {
                                 Server = Logic.Parameters.ParametersDto.SmtpServer,
                                 Port = Logic.Parameters.ParametersDto.SmtpPort,
                                 Ssl = Logic.Parameters.ParametersDto.SmtpSsl,
@@ -461,7 +460,7 @@ namespace time.track
                 {
                     for (int i = 0; i < dt.Rows.Count; i++)
                     {
-                        global::track.infrastructure.notifications.SmsService.SmsMessageOut smsOut = global::track.infrastructure.notifications.SmsService.GetMessageOut(SmsBaseUrl, Convert.ToInt32(dt.Rows[i]["id"]));
+                        SmsService.SmsMessageOut smsOut = SmsService.GetMessageOut(SmsBaseUrl, Convert.ToInt32(dt.Rows[i]["id"]));
                         if (smsOut.dateSend.HasValue)
                         {
                             DbMethods.UpdateManualSMSConfirmation(dt.Rows[i]["idManualSMS"].ToString(), smsOut.dateSend.Value);
@@ -474,7 +473,7 @@ namespace time.track
                 {
                     for (int i = 0; i < dt.Rows.Count; i++)
                     {
-                        global::track.infrastructure.notifications.SmsService.SmsMessageOut smsOut = global::track.infrastructure.notifications.SmsService.GetMessageOut(SmsBaseUrl, Convert.ToInt32(dt.Rows[i]["id"]));
+                        SmsService.SmsMessageOut smsOut = SmsService.GetMessageOut(SmsBaseUrl, Convert.ToInt32(dt.Rows[i]["id"]));
                         if (smsOut.dateSend.HasValue)
                         {
                             DbMethods.UpdateAlertsSMSConfirmation(dt.Rows[i]["idAlertsSMS"].ToString(), smsOut.dateSend.Value);
@@ -538,8 +537,8 @@ namespace time.track
                     // Each incoming message is linked to the first manual SMS found for its
                     // number. It is then marked processed at the provider so it is not fetched
                     // again.
-                    List<global::track.infrastructure.notifications.SmsService.SmsMessageIn> lstSMSInMessages = global::track.infrastructure.notifications.SmsService.GetMessagesIn(SmsBaseUrl);
-                    foreach (global::track.infrastructure.notifications.SmsService.SmsMessageIn smsIn in lstSMSInMessages)
+                    List<SmsService.SmsMessageIn> lstSMSInMessages = SmsService.GetMessagesIn(SmsBaseUrl);
+                    foreach (SmsService.SmsMessageIn smsIn in lstSMSInMessages)
                     { 
                         DataTable dtSMS = DbMethods.GetManualSMSByNumber(smsIn.number);
                         if (dtSMS != null && dtSMS.Rows.Count > 0)
@@ -547,7 +546,7 @@ namespace time.track
                             DbMethods.AddManualSMSResponses(dtSMS.Rows[0]["idManualSMS"].ToString(), smsIn.number, smsIn.message, smsIn.createdAt.Value);
                             smsIn.dateProcessed = DateTime.Now;
                             smsIn.client = ClientSMS;
-                            global::track.infrastructure.notifications.SmsService.UpdateMessageIn(SmsBaseUrl, smsIn);
+                            SmsService.UpdateMessageIn(SmsBaseUrl, smsIn);
                         }
                         else
                         {
@@ -558,7 +557,7 @@ namespace time.track
                             {
                                 smsIn.dateProcessed = DateTime.Now;
                                 smsIn.client = ClientSMS;
-                                global::track.infrastructure.notifications.SmsService.UpdateMessageIn(SmsBaseUrl, smsIn);
+                                SmsService.UpdateMessageIn(SmsBaseUrl, smsIn);
                             }
                         }
                     }
@@ -635,7 +634,7 @@ namespace time.track
                                 // Movements that were not classified by hand go through
                                 // NewMoviment again. Movements classified by hand only have their
                                 // parameters checked, so their classification is kept.
-                                if (!System.Convert.ToBoolean(dt.Rows[i]["manualyClassified"]))
+                                if (!Convert.ToBoolean(dt.Rows[i]["manualyClassified"]))
                                 {
                                     Logic.Core.NewMoviment(
                                                             dt.Rows[i]["device"].ToString(),
