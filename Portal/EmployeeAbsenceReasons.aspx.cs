@@ -166,7 +166,7 @@ public partial class PanelAbsenceList : BasePageExtended
         try
         {
             // Only Guid key values are kept; an empty selection stops here with a warning.
-            var selectedIds = ((List<object>)ASPxGridView1.GetSelectedFieldValues(nameof(AbsenceWithReasonDto.IdAbsences)))
+            var selectedIds = ASPxGridView1.GetSelectedFieldValues(nameof(AbsenceWithReasonDto.IdAbsences))
                 .OfType<Guid>()
                 .ToList();
 

@@ -184,14 +184,13 @@ namespace time.track_portal.ImportExport
                         TimeTrackLogic.Logic.CrudService.DeleteByColumn<ScheduleBreakDto>(Guid.Parse(scheduleId), "IdSchedules");
                         for (int j = 0; j < currentScheduleBreaks.Count; j++)
                         {
-                            string currentIdScheduleBreak = currentScheduleBreaks[j].IdBreaks.ToString();
-                            TimeTrackLogic.Logic.CrudService.Delete<BreakDto>(Guid.Parse(currentIdScheduleBreak));
+                            TimeTrackLogic.Logic.CrudService.Delete<BreakDto>(currentScheduleBreaks[j].IdBreaks);
                         }
                     }
                     // The break covers the gap between the first block's exit and the second
                     // block's entry, which is why EntryHour takes exitHour and ExitHour takes
                     // lunchEntryHour.
-                    BreakDto lh = new BreakDto()
+                    BreakDto lunchBreak = new BreakDto()
                     {
                         IdSchedules = Guid.Parse(scheduleId),
                         BreakType = AppIdentifiers.idBreakType,
@@ -205,11 +204,11 @@ namespace time.track_portal.ImportExport
                         CountToRemoveLunchHour = true,
                         ProccessTimeAndMovs = false
                     };
-                    TimeTrackLogic.Logic.CrudService.Add<BreakDto>(lh);
+                    TimeTrackLogic.Logic.CrudService.Add<BreakDto>(lunchBreak);
 
                     // The link needs the break's key, so it is added only after Add has run on the
                     // break.
-                    TimeTrackLogic.Logic.CrudService.Add<ScheduleBreakDto>(new ScheduleBreakDto() { IdSchedules = Guid.Parse(scheduleId), IdBreaks = lh.IdBreaks });
+                    TimeTrackLogic.Logic.CrudService.Add<ScheduleBreakDto>(new ScheduleBreakDto() { IdSchedules = Guid.Parse(scheduleId), IdBreaks = lunchBreak.IdBreaks });
                 }
             }
             // The audit lists every previewed row name, skipped all-midnight rows included.
@@ -240,7 +239,6 @@ namespace time.track_portal.ImportExport
             if (existingSchedule != null)
             {
                 var idSchedule = existingSchedule.IdSchedules;
-                string scheduleIdString = idSchedule.ToString();
 
                 // Audit
                 string PT_modifyDailyW = string.Format(Shared.Rm_GetString("ScheduleIntegration", "PT"), "TSR", scheduleName);
@@ -249,7 +247,7 @@ namespace time.track_portal.ImportExport
                 string ES_modifyDailyW = string.Format(Shared.Rm_GetString("ScheduleIntegration", "ES"), "TSR", scheduleName);
                 TimeTrackLogic.Logic.Core.addSystemAudit(AppIdentifiers.idSystemAuditTypeUpdate, PT_modifyDailyW, EN_modifyDailyW, FR_modifyDailyW, ES_modifyDailyW, TimeTrackLogic.Logic.EmployeeDetails.User.IdUsers.ToString(), "Portal");
 
-                ScheduleDto scheduleUpdate = TimeTrackLogic.Logic.CrudService.Get<ScheduleDto>(Guid.Parse(scheduleIdString));
+                ScheduleDto scheduleUpdate = TimeTrackLogic.Logic.CrudService.Get<ScheduleDto>(idSchedule);
                 if (scheduleUpdate != null)
                 {
                     scheduleUpdate.Name = scheduleName;
@@ -294,7 +292,7 @@ namespace time.track_portal.ImportExport
                 }
                 // The id is returned even when the Get fails to load the record and nothing is
                 // updated.
-                return scheduleIdString;
+                return idSchedule.ToString();
             }
             // Audit
             string PT_addScheduleDaily = string.Format(Shared.Rm_GetString("ScheduleIntegration", "PT"), "TSR", scheduleName);
@@ -360,7 +358,6 @@ namespace time.track_portal.ImportExport
 
                 if (visibleIndex != -1)
                 {
-                    string keyValue = ASPxGridView1.GetRowValues(visibleIndex, "id").ToString();
                     string scheduleValue = ASPxGridView1.GetRowValues(visibleIndex, "name").ToString();
 
                     // DeleteRow works on the grid's data source, so the row is removed from the
@@ -390,8 +387,7 @@ namespace time.track_portal.ImportExport
 
                 if (visibleIndex != -1)
                 {
-                    string keyValue = ASPxGridView2.GetRowValues(visibleIndex, new string[] { "id" }).ToString();
-                    string scheduleValue = ASPxGridView2.GetRowValues(visibleIndex, new string[] { "schedule" }).ToString();
+                    string scheduleValue = ASPxGridView2.GetRowValues(visibleIndex, "schedule").ToString();
 
                     ASPxGridView2.DeleteRow(visibleIndex);
 
@@ -462,7 +458,7 @@ namespace time.track_portal.ImportExport
                         // profile ids.
                         if (emplProfile != "1" && emplProfile != "0" && emplProfile != "-1")
                         {
-                            int an = -1;
+                            int employeeUpdated = -1;
 
                             EmployeeDto employeeDto = TimeTrackLogic.Logic.CrudService.Get<EmployeeDto>(Guid.Parse(emplId));
                             if (employeeDto != null)
@@ -470,7 +466,7 @@ namespace time.track_portal.ImportExport
                                 employeeDto.IdProfile = Guid.Parse(emplProfile);
 
                                 TimeTrackLogic.Logic.CrudService.Update<EmployeeDto>(employeeDto);
-                                an = 1;
+                                employeeUpdated = 1;
                             }
                             // The new profile is recorded as valid from 1900 to 2100, so the date
                             // filters used later always find it.
@@ -483,7 +479,7 @@ namespace time.track_portal.ImportExport
                             });
                             // The profile link is added even when the employee record was not
                             // found; only the alert follows that case.
-                            if (an == -1)
+                            if (employeeUpdated == -1)
                             {
                                 ShowAlertBox(track.resources.Resources.Localization.Resx.ErrorFoundPleaseContactTheAdministrator, "Error");
                                 return;
@@ -637,7 +633,7 @@ namespace time.track_portal.ImportExport
             {
                 PT_names = PT_names + dtExcel6.Rows[i]["employee"].ToString() + " ; ";
             }
-                string PT_message = string.Format(Shared.Rm_GetString("ImportDailyWorks", "PT"), PT_names);
+            string PT_message = string.Format(Shared.Rm_GetString("ImportDailyWorks", "PT"), PT_names);
             string EN_message = string.Format(Shared.Rm_GetString("ImportDailyWorks", "EN"), PT_names);
             string FR_message = string.Format(Shared.Rm_GetString("ImportDailyWorks", "FR"), PT_names);
             string ES_message = string.Format(Shared.Rm_GetString("ImportDailyWorks", "ES"), PT_names);
@@ -774,7 +770,7 @@ namespace time.track_portal.ImportExport
                                                                     }
                                                                     // The plan code is matched against schedule names;
                                                                     // "0" marks no match and later blocks the import.
-                                                                    ScheduleDto scheduleQuery = TimeTrackLogic.Logic.CrudService.GetByColumn<ScheduleDto>(cod.ToString(), "Name").FirstOrDefault();
+                                                                    ScheduleDto scheduleQuery = TimeTrackLogic.Logic.CrudService.GetByColumn<ScheduleDto>(cod, "Name").FirstOrDefault();
                                                                     if (scheduleQuery != null)
                                                                     {
                                                                         idScheduleMonth = scheduleQuery.IdSchedules.ToString();
